@@ -54,7 +54,7 @@ public class AchievementManager  {
     /// </summary>
     void WebServiceGetAchievementCallback(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData)
     {
-        if(successType == WsWebServiceSuccessType.SSTYPE_SUCCEEDED)
+        if(successType == WsWebServiceSuccessType.WS_SUCCESS)
         {
             if(type == WsWebServiceType.WS_GET_ACHIEVEMENTS)
             {

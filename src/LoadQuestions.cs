@@ -57,18 +57,22 @@ public class LoadQuestions : MonoBehaviour
         // 1. Get question ID's w.r.t level and category
         WebServiceGetQuestionIDs getIDs = new WebServiceGetQuestionIDs();
         getIDs.GetQuestions(WsWebServiceType.WS_GET_QUESTION_IDS, null, "1", WebServiceGetQuestionIDsCallback);
+        StartCoroutine(getIDs.DoGet());
 
         // 2. Get achievements
         WebServiceGetAchievements getAchievements = new WebServiceGetAchievements();
         getAchievements.GetAchievements(WsWebServiceType.WS_GET_ACHIEVEMENTS, "test1", WebServiceGetQuestionIDsCallback, "test1");
+        StartCoroutine(getAchievements.DoGet());
 
         // 3. Create user
         WebServicePostCreateUser createUser = new WebServicePostCreateUser();
         createUser.CreateUser(WsWebServiceType.WS_POST_CREATE_USER, "player1", "player1@mail.example", "male", 1, "facebook_player1", "12345", WebServiceGetQuestionIDsCallback);
+        StartCoroutine(createUser.DoPost());
 
         // 4. Get user profile
         WebServiceGetUserProfile getUserProfile = new WebServiceGetUserProfile();
         getUserProfile.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE, "facebook_player1", WebServiceGetQuestionIDsCallback);
+        StartCoroutine(getUserProfile.DoGet());
     }
 
     private void WebServiceGetQuestionIDsCallback(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData)
@@ -82,6 +86,7 @@ public class LoadQuestions : MonoBehaviour
             // 2. Get question from ID's received from server
             WebServiceGetQuestionsFromID getQuestionFromIDs = new WebServiceGetQuestionsFromID();
             getQuestionFromIDs.GetQuestions(WsWebServiceType.WS_GET_QUESTIONS_FROM_IDS, questionIDS, WebServiceGetQuestionsFromIDsCallback);
+            StartCoroutine(getQuestionFromIDs.DoGet());
         }
 
         if (type == WsWebServiceType.WS_GET_ACHIEVEMENTS)

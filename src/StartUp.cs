@@ -210,7 +210,7 @@ public class StartUp : MonoBehaviour
     private void WebServiceCallback(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData)
     {
         //Select Service type
-        if (successType == WsWebServiceSuccessType.WS_SERVICE_SUCCESS)
+        if (successType == WsWebServiceSuccessType.WS_SUCCESS)
         {
             if (type == WsWebServiceType.WS_POST_CREATE_USER)
             {

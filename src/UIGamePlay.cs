@@ -422,7 +422,7 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
     private void WebServiceCallback(WsWebServiceType type,WsWebServiceSuccessType successType,
         string data,object userData)
     {
-        if(successType == WsWebServiceSuccessType.SUCCESS)
+        if(successType == WsWebServiceSuccessType.WS_SUCCESS)
         {
             if (type == WsWebServiceType.WS_POST_SUBMIT_SCORE)
             {

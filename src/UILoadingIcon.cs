@@ -12,7 +12,7 @@ public class UILoadingIcon : MonoBehaviour
         eventSystem.gameObject.SetActive(false);
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         EventSystem eventSystem = EventSystem.current;
         eventSystem.gameObject.SetActive(true);

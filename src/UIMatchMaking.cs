@@ -197,7 +197,7 @@ public class UIMatchMaking : MonoBehaviour, IValnorexMultiplayer
 
     void WebServiceCallback(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData)
     {
-        if (successType == WsWebServiceSuccessType.WS_SEC_CONNECTION_SUCCESS)
+        if (successType == WsWebServiceSuccessType.WS_SUCCESS)
         {
             if (type == WsWebServiceType.WS_GET_USER_PROFILE)
             {

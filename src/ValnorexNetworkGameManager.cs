@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ValnorexNetworkGameManager : MonoBehaviour, IBrataVo
+public class ValnorexNetworkGameManager : MonoBehaviour, IValnorexMultiplayer
 {
     static ValnorexNetworkGameManager mGameManager;
 
@@ -17,7 +17,7 @@ public class ValnorexNetworkGameManager : MonoBehaviour, IBrataVo
     {
         mGameManager = this;
 
-        SendMessage(BrataVoGameStatus.WAITING_FOR_PLAYER.ToString(), "GameStatus", MsgType.PLAYER_MSG, GetType());
+        SendMessage(ValnorexMultiplayerGameStatus.WAITING_FOR_PLAYER.ToString(), "GameStatus", MsgType.PLAYER_MSG, GetType());
     }
 
     // Use this for initialization
@@ -48,9 +48,9 @@ public class ValnorexNetworkGameManager : MonoBehaviour, IBrataVo
             {
                 ValnorexPlayer player = AppWarpHandler.Instance.GetPlayer(sender);
 
-                BrataVoGameStatus prevStatus = player.pGameStatus;
+                ValnorexMultiplayerGameStatus prevStatus = player.pGameStatus;
 
-                player.pGameStatus = ValnorexUtility.ParseEnum<BrataVoGameStatus>(msgData.msgData);
+                player.pGameStatus = ValnorexUtility.ParseEnum<ValnorexMultiplayerGameStatus>(msgData.msgData);
 
                 // Re-broadcast only when the status actually changed, so a repeat of a known
                 // status is not sent on again.
@@ -64,7 +64,7 @@ public class ValnorexNetworkGameManager : MonoBehaviour, IBrataVo
         {
             // Any message that is not a player message goes to the handler AppWarpHandler returns
             // for its class type.
-            IBrataVo gameManager = AppWarpHandler.Instance.GetMultiplayerClassObject(msgData.mClassType);
+            IValnorexMultiplayer gameManager = AppWarpHandler.Instance.GetMultiplayerClassObject(msgData.mClassType);
 
             gameManager.OnRecieveMessage(sender, msgData);
         }        

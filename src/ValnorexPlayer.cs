@@ -9,7 +9,7 @@ public class ValnorexPlayer : MonoBehaviour, IValnorexNetworkPlayer
     string mUserID;
     bool mIsHost;
 
-    BrataVoGameStatus mPlayerStatus;
+    ValnorexMultiplayerGameStatus mPlayerStatus;
 
     int mScore;
     int mNoofCorrectAnswers;
@@ -29,7 +29,7 @@ public class ValnorexPlayer : MonoBehaviour, IValnorexNetworkPlayer
         set { mUserID = value; }
     }
 
-    public BrataVoGameStatus pGameStatus
+    public ValnorexMultiplayerGameStatus pGameStatus
     {
         get { return mPlayerStatus; }
         set { mPlayerStatus = value; }
@@ -50,13 +50,13 @@ public class ValnorexPlayer : MonoBehaviour, IValnorexNetworkPlayer
     public bool pPowerUpCut
     {
         get { return mPowerUpCut; }
-        set { mPowerUpCut = true; }
+        set { mPowerUpCut = value; }
     }
 
     public bool pPowerUpTime
     {
         get { return mPowerUpTime; }
-        set { mPowerUpTime = true; }
+        set { mPowerUpTime = value; }
     }
 
     // Use this for initialization
@@ -70,11 +70,11 @@ public class ValnorexPlayer : MonoBehaviour, IValnorexNetworkPlayer
     }
 
     /// <summary>
-    /// Every message reaching this player is parsed as an BrataVoGameStatus name, whatever its key
+    /// Every message reaching this player is parsed as a ValnorexMultiplayerGameStatus name, whatever its key
     /// or type.
     /// </summary>
     public void OnRecieveMessage(string sender, MsgData msgData)
     {
-        pGameStatus = ValnorexUtility.ParseEnum<BrataVoGameStatus>(msgData.msgData);
+        pGameStatus = ValnorexUtility.ParseEnum<ValnorexMultiplayerGameStatus>(msgData.msgData);
     }
 }

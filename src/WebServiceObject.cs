@@ -10,7 +10,7 @@ using System.Collections.Generic;
 public class WebServiceObject
 {
     protected WebServiceData mWebServiceData = new WebServiceData();
-    protected static string mURL = "https://quiz-api.example/ind_nw/api";
+    protected static string mURL = System.Environment.GetEnvironmentVariable("QUIZ_API_URL") ?? "https://quiz-api.example/ind_nw/api";
     static string mKey = "VALNOREX-X-API-KEY";
     static string mValue = "YOUR_API_KEY";
 

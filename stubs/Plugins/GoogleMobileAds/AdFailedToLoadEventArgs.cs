@@ -1,3 +1,4 @@
+// Stand-in for Google Mobile Ads: the failure details of an interstitial that did not load.
 using System;
 
 namespace GoogleMobileAds.Api
