@@ -19,6 +19,7 @@ public class TweenFunc : TweenIt
 	
 	public void startAction(GameObject tweenObject, CallFunc func, float delay)
 	{	
+		mGameObject = tweenObject;
 		mFunc = func;
 		mDelay = delay;
 		mUpdate = true;        
@@ -27,7 +28,7 @@ public class TweenFunc : TweenIt
 	void Update()
 	{
 		
-		if (mDelay > 0)
+		if (mUpdate && mDelay > 0)
 		{
 			
 			mTime += Time.deltaTime;
@@ -63,7 +64,7 @@ public class TweenFunc : TweenIt
 	{
 		base.OnActionComplete();
 		
-		// Removes the TweenFunc on mGameObject, which must be set beforehand or this throws.
+		// Removes the TweenFunc on mGameObject.
 		Destroy(mGameObject.GetComponent<TweenFunc>());
 	}
 }

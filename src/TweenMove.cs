@@ -61,8 +61,9 @@ public class TweenMove : TweenIt
 	private void Update()
 	{
 		// The delay is counted in mTime, which is then reset so the duration starts from zero.
-		// Setting mDelay to -1 keeps this block from running again.
-		if(mDelay > 0)
+		// Setting mDelay to -1 keeps this block from running again. Only a started tween counts it,
+		// so a holder waiting in a sequence keeps its delay.
+		if(mUpdate && mDelay > 0)
 		{
 			mTime += Time.deltaTime;
 			if(mTime <= mDelay)

@@ -57,7 +57,7 @@ public class TweenRotate : TweenIt
 	private void Update()
 	{
 		// Same delay handling as the move tween: mTime counts the delay, then restarts at zero.
-		if(mDelay > 0)
+		if(mUpdate && mDelay > 0)
 		{
 			mTime += Time.deltaTime;
 			if(mTime <= mDelay)

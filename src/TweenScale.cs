@@ -56,7 +56,7 @@ public class TweenScale : TweenIt
 	}
 	private void Update()
 	{
-		if(mDelay > 0)
+		if(mUpdate && mDelay > 0)
 		{
 			mTime += Time.deltaTime;
 			if(mTime <= mDelay)
