@@ -84,6 +84,8 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             SynchronizationContext.SetSynchronizationContext(sContext);
+            // What input between frames destroyed goes first, as at the end of the frame that took the input.
+            DestroyQueued();
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             Input.sDown.Clear();
@@ -112,6 +114,11 @@ namespace UnityEngine
             foreach (Routine r in sRoutines.ToArray()) if (!r.EndOfFrame && r.Ready()) Resume(r);
             foreach (Routine r in sRoutines.ToArray()) if (r.EndOfFrame) { r.EndOfFrame = false; r.Wait = null; Resume(r); }
 
+            DestroyQueued();
+        }
+
+        static void DestroyQueued()
+        {
             Object[] queue = sDestroyQueue.ToArray();
             sDestroyQueue.Clear();
             foreach (Object o in queue) DestroyNow(o);
