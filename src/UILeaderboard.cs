@@ -15,7 +15,6 @@ public class UILeaderboard : MonoBehaviour
 		WebServiceGetLeaderboard request = new WebServiceGetLeaderboard();
 		request.GetLeaderboard(WsWebServiceType.WS_GET_LEADERBOARD, GlobalContext.mUserId, WebServiceCallback);
 		StartCoroutine(request.DoGet());
-		AnalyticsHandler.Instance.LogScreen("Leaderboard");
 	}
 
 	void WebServiceCallback(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData)
