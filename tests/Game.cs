@@ -42,6 +42,9 @@ public static class Game
         }
         RealTime = false;
         Engine.Reset();
+        // The last scene's connections close in the background; what they still post is dropped.
+        Thread.Sleep(200);
+        Engine.Reset();
         foreach (KeyValuePair<FieldInfo, object> pair in sStatics)
             pair.Key.SetValue(null, pair.Value is Array a ? a.Clone() : pair.Value);
         Environment.SetEnvironmentVariable("FB_USER", fbUser);
