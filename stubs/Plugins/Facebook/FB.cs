@@ -73,7 +73,12 @@ namespace Facebook.Unity
                     result.Set(new Dictionary<string, object> { { "id", user[0] + "_" + ++sPhotoCount } });
                 else result.Error = "publish_actions not granted.";
             }
-            else if (query.Contains("/picture")) result.Texture = new Texture2D(240, 240);
+            else if (query.Contains("/picture"))
+            {
+                // Named after whose picture it is, as the only thing told about its content.
+                string who = query.Split('/')[1];
+                result.Texture = new Texture2D(240, 240) { name = "picture of " + (who == "me" ? user[0] : who) };
+            }
             else if (query.Contains("fields=friends"))
             {
                 List<object> friends = new List<object>();
