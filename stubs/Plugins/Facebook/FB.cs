@@ -73,7 +73,12 @@ namespace Facebook.Unity
                     result.Set(new Dictionary<string, object> { { "id", user[0] + "_" + ++sPhotoCount } });
                 else result.Error = "publish_actions not granted.";
             }
-            else if (query.Contains("/picture")) result.Texture = new Texture2D(240, 240);
+            else if (query.Contains("/picture"))
+            {
+                // Named after its person ("/me" is the signed-in one), so screens tell pictures apart.
+                string id = query.Substring(1, query.IndexOf("/picture") - 1);
+                result.Texture = new Texture2D(240, 240) { name = "picture " + (id == "me" ? user[0] : id) };
+            }
             else if (query.Contains("fields=friends"))
             {
                 List<object> friends = new List<object>();
