@@ -128,7 +128,8 @@ public class Device
             string label = Label(button);
             string line = "[" + (label.Length > 0 ? label : go.name) + "]";
             if (label.Length > 0 && !label.Equals(go.name, StringComparison.OrdinalIgnoreCase) && !go.name.Contains("(Clone)")) line += " (" + go.name + ")";
-            lines.Add(line + (Pressable(button) ? "" : " (can't press)") + Art(go));
+            // An enabled button that is not interactable shows the engine's disabled tint.
+            lines.Add(line + (Pressable(button) ? "" : " (can't press)") + Art(go) + (button.enabled && !button.IsInteractable() ? " (greyed)" : ""));
             return;   // its texts are its label
         }
         Text text = go.GetComponent<Text>();
