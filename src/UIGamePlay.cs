@@ -902,8 +902,7 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 
 	private void ConnectionLostOk()
 	{
-		ScreenManager.Instance.LoadScreen("PfUIMainMenu");
-		Destroy(gameObject);
+		QuitGame();
 	}
 
     void OnApplicationPause(bool isPaused)
