@@ -312,6 +312,7 @@ public class UIMatchMaking : MonoBehaviour, IValnorexMultiplayer
         AppWarpHandler.Instance.UnSubscribeLobby();
         AppWarpHandler.Instance.RemoveOpponent();
         AppWarpHandler.Instance.DeleteRoom();
+        Destroy(QAGameManager.pGameManager.gameObject);
 
         // The opponent profile may be missing if nobody joined, so the null check is needed before
         // removing it.
