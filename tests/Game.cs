@@ -151,17 +151,35 @@ public sealed class Peer : IDisposable
         mProcess.StandardInput.Flush();
     }
 
-    /// <summary>Waits (running the in-process player meanwhile) until the peer's output holds the text.</summary>
-    public bool WaitFor(string text, float seconds = 30f)
+    /// <summary>Waits until the peer's output holds the text, running the in-process player meanwhile
+    /// (unless hold: then it gets no frames, e.g. to keep it from answering the peer).</summary>
+    public bool WaitFor(string text, float seconds = 30f, bool hold = false)
     {
-        return Game.RunUntil(() => Output.IndexOf(text, mMark, StringComparison.Ordinal) >= 0, seconds, 0.02f);
+        Func<bool> found = () => Output.IndexOf(text, mMark, StringComparison.Ordinal) >= 0;
+        if (!hold) return Game.RunUntil(found, seconds, 0.02f);
+        for (Stopwatch clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds; Thread.Sleep(20))
+            if (found()) return true;
+        return found();
     }
 
-    /// <summary>Asks the peer for `show` and waits for its screen to hold the text.</summary>
-    public bool Shows(string text, float seconds = 10f)
+    /// <summary>What the peer's `show` prints now (empty if it does not answer).</summary>
+    public string Screen(bool hold = false)
     {
         Do("show");
-        return WaitFor(text, seconds);
+        int mark = mMark;
+        mProcess.StandardInput.WriteLine("# shown");   // echoed once the screen is printed
+        mProcess.StandardInput.Flush();
+        if (!WaitFor("> # shown", 10f, hold)) return string.Empty;
+        string text = Output.Substring(mark);
+        return text.Substring(0, text.IndexOf("> # shown", StringComparison.Ordinal));
+    }
+
+    /// <summary>Asks the peer for `show` until its screen holds the text.</summary>
+    public bool Shows(string text, float seconds = 10f, bool hold = false)
+    {
+        for (Stopwatch clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds; )
+            if (Screen(hold).Contains(text)) return true;
+        return false;
     }
 
     public void Dispose()
