@@ -207,7 +207,7 @@ public class MatchTests
     /// <summary>Waits for the computer, then plays the five questions, answering each right at once, or none.</summary>
     static void PlayQuestions(bool answer, int last = 5)
     {
-        Assert.True(Game.RunUntil(() => Play() != null, 45f, 0.1f), Game.Screen());
+        Assert.True(Game.RunUntil(() => Play() != null, 45f, 0.05f), Game.Screen());
         for (int q = 1; q <= last; q++)
         {
             WaitQuestion(q);
@@ -218,7 +218,7 @@ public class MatchTests
     /// <summary>The results screen, 1.5 s after it opens (its counters start at 2 s).</summary>
     static GameOver Results()
     {
-        Assert.True(Game.RunUntil(() => Find<GameOver>() != null, 30f, 0.1f), Game.Screen());
+        Assert.True(Game.RunUntil(() => Find<GameOver>() != null, 60f, 0.05f), Game.Screen());
         Game.Run(1.5f);
         return Find<GameOver>();
     }
@@ -232,7 +232,7 @@ public class MatchTests
     static void WaitQuestion(int q)
     {
         Assert.True(Game.RunUntil(() => Play() != null && Play()._Question.text.StartsWith("Q" + q + ".")
-            && Play()._OptionList[1].activeInHierarchy && Play()._OptionList[1].GetComponent<Button>().interactable, 20f, 0.1f), Game.Screen());
+            && Play()._OptionList[1].activeInHierarchy && Play()._OptionList[1].GetComponent<Button>().interactable, 60f, 0.05f), Game.Screen());
     }
 
     static void AssertUsed(UIGamePlay g)

@@ -190,6 +190,8 @@ public class TwoPlayerTests
         Assert.True(Game.RunUntil(() => GlobalContext.MyRoom != room, 10f), Game.Output.ToString());
         PeerClick(peer, Category);
         PeerClick(peer, "Go");
+        peer.Do("wait 1");   // as a player reads the friends screen before pressing on
+        peer.Screen();
         PeerClick(peer, "Random");
         Assert.True(Game.RunUntil(() => Game.Shows("OpponentName: " + peerName + NL), 15f), Game.Screen());
         // The owner sends the question ids only once it runs again, so the peer is still matchmaking.
