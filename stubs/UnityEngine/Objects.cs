@@ -162,7 +162,6 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
