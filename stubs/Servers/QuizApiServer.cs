@@ -1,6 +1,6 @@
 // Stand-in for the quiz game's XML web API: users, profiles, achievements, questions, match results
 // and the leaderboard, kept in memory and served under http://127.0.0.1:{port}/api. The questions
-// are read from questions.json; level, rank and badge rules are in RULES.md.
+// are read from questions.json; level, rank and badge rules are in the README.
 using System;
 using System.Collections.Generic;
 using System.IO;
