@@ -612,10 +612,13 @@ public class AppWarpHandler : MonoBehaviour {
 		
 		if(msgData.mType == MsgType.PLAYER_MSG)
 		{
-			// PLAYER_MSG goes to the ValnorexPlayer whose id equals sender. The sender must be in
-			// mValnorexPlayerList, because GetPlayer returns null otherwise.
+			// PLAYER_MSG goes to the ValnorexPlayer whose id equals sender; one from a sender no
+			// longer in mValnorexPlayerList is dropped.
 			ValnorexPlayer player = GetPlayer(sender);
-			player.OnRecieveMessage(sender,msgData);
+			if(player != null)
+			{
+				player.OnRecieveMessage(sender,msgData);
+			}
 		}
 		else
 		{

@@ -79,11 +79,15 @@ public class AudioManager :  MonoBehaviour {
 
 	public void PlayMusic(AudioClip audioClip, bool looping)
 	{
+		if (mMusicSource != null)
+		{
+			Destroy(mMusicSource.gameObject);
+		}
 		GameObject obj =  Instantiate(_TemplateAudioSource) as GameObject;
 		obj.SetActive(true);
 		mMusicSource = obj.GetComponent<ValnorexSfx> ();
 		mMusicSource.SetVolume (pMusicVolume);
-		mMusicSource.Play(audioClip, true);
+		mMusicSource.Play(audioClip, looping);
 	}
 
 	public void StopMusic()

@@ -137,6 +137,7 @@ public class FBHandler : MonoBehaviour
 
         // Encode texture into PNG
         byte[] screenshot = tex.EncodeToPNG();
+        Destroy(tex);
 
         var wwwForm = new WWWForm();
         wwwForm.AddBinaryData("image", screenshot, "InteractiveConsole.png");

@@ -45,6 +45,7 @@ public class LoadQuestions : MonoBehaviour
                     File.WriteAllBytes(mPathDB, www.bytes);
                 else
                     mCanExQuery = false;
+                www.Dispose();
             }
             else if (File.Exists(mSourceDB))
                 File.Copy(mSourceDB, mPathDB, true);

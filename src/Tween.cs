@@ -180,12 +180,9 @@ public class Tween : MonoBehaviour
 			startPosition = tween.mStartPosition;
 			changeInPosition = tween.mChangeInPosition;
 
-			// If the target already carries a TweenMove, GetComponent may return the older one,
-			// restarting it instead of the new component.
-			tweenObject.AddComponent<TweenMove>();
-			TweenMove tweenMove; 
-
-			tweenMove = tweenObject.GetComponent<TweenMove>();
+			// The new component is the one AddComponent returns, even when the target already
+			// carries a TweenMove.
+			TweenMove tweenMove = tweenObject.AddComponent<TweenMove>();
 
 			tweenMove.startAction(tweenObject, startPosition, changeInPosition, duration, delay, tweenType);
 			break;
@@ -197,8 +194,7 @@ public class Tween : MonoBehaviour
 			Vector3 startRotation = tween.mStartRotation;
 			Vector3 changeInRotation = tween.mChangeInRotation;
 
-			tweenObject.AddComponent<TweenRotate>();
-			TweenRotate tweenRotate = tweenObject.GetComponent<TweenRotate>();
+			TweenRotate tweenRotate = tweenObject.AddComponent<TweenRotate>();
 			
 			tweenRotate.startAction(tweenObject, startRotation, changeInRotation, duration, delay, tweenType);
 			break;
@@ -213,8 +209,7 @@ public class Tween : MonoBehaviour
 
 
 
-			tweenObject.AddComponent<TweenScale>();
-			TweenScale tweenScale = tweenObject.GetComponent<TweenScale>();
+			TweenScale tweenScale = tweenObject.AddComponent<TweenScale>();
 			
 			tweenScale.startAction(tweenObject, startScale, changeInScale, duration, delay, tweenType);
 			break;
@@ -227,30 +222,26 @@ public class Tween : MonoBehaviour
 			Color startColor = tween.mStartColor;
 			Color changeInColor = tween.mChangeInColor;
 
-			tweenObject.AddComponent<TweenColor>();
-			TweenColor tweenColor = tweenObject.GetComponent<TweenColor>();
+			TweenColor tweenColor = tweenObject.AddComponent<TweenColor>();
 			
 			tweenColor.startAction(tweenObject, startColor, changeInColor, duration, delay, tweenType);
 			break;
 
 		case ActionType.SPAWN:
-			tweenObject.AddComponent<TweenSpawn>();
-			TweenSpawn tweenSpawn = tweenObject.GetComponent<TweenSpawn>();
+			TweenSpawn tweenSpawn = tweenObject.AddComponent<TweenSpawn>();
 			// Spawn and Sequence pass their child tween list on; each child keeps its own target
 			// object.
 			tweenSpawn.startAction(tween.mTweenList);
 			break;
 			
 		case ActionType.SEQUENCE:
-			tweenObject.AddComponent<TweenSequence>();
-			TweenSequence tweenSequence = tweenObject.GetComponent<TweenSequence>();
+			TweenSequence tweenSequence = tweenObject.AddComponent<TweenSequence>();
 			tweenSequence.startAction(tween.mTweenList);
 			break;
 			
 		case ActionType.CALLBACK:
 
-			tweenObject.AddComponent<TweenFunc>();
-			TweenFunc tweenCallback = tweenObject.GetComponent<TweenFunc>();
+			TweenFunc tweenCallback = tweenObject.AddComponent<TweenFunc>();
 			tweenCallback.startAction(tweenObject, tween.mFunc, tween.mDelay);
 			break;
 		}

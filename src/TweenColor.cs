@@ -157,7 +157,7 @@ public class TweenColor : TweenIt
 	{
 		base.OnActionComplete();
 		
-		Destroy(mGameObject.GetComponent<TweenColor>());
+		Destroy(this);
 	}
 	
 	private Color TweenMotion(float t, Color b, Color c, float d)

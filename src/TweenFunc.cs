@@ -64,7 +64,6 @@ public class TweenFunc : TweenIt
 	{
 		base.OnActionComplete();
 		
-		// Removes the TweenFunc on mGameObject.
-		Destroy(mGameObject.GetComponent<TweenFunc>());
+		Destroy(this);
 	}
 }

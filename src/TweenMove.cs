@@ -101,7 +101,7 @@ public class TweenMove : TweenIt
 	public override void OnActionComplete()
 	{
 		base.OnActionComplete();
-		Destroy(mGameObject.GetComponent<TweenMove>());
+		Destroy(this);
 	}
 	
 	

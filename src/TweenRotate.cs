@@ -91,7 +91,7 @@ public class TweenRotate : TweenIt
 	public override void OnActionComplete()
 	{
 		base.OnActionComplete();
-		Destroy(mGameObject.GetComponent<TweenRotate>());
+		Destroy(this);
 	}
 	
 	private Vector3 TweenMotion(float t, Vector3 b, Vector3 c, float d)

@@ -91,7 +91,7 @@ public class TweenScale : TweenIt
 	public override void OnActionComplete()
 	{
 		base.OnActionComplete();
-		Destroy(mGameObject.GetComponent<TweenScale>());
+		Destroy(this);
 	}
 	
 	private Vector3 TweenMotion(float t, Vector3 b, Vector3 c, float d)
@@ -110,9 +110,9 @@ public class TweenScale : TweenIt
 		if(double.IsNaN(returnValue.x)) 
 			returnValue.x = b.x;
 		if(double.IsNaN(returnValue.y)) 
-			returnValue.y = b.x;
+			returnValue.y = b.y;
 		if(double.IsNaN(returnValue.z)) 
-			returnValue.z= b.x;
+			returnValue.z= b.z;
 		return returnValue;
 	}
 }

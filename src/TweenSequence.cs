@@ -32,6 +32,6 @@ public class TweenSequence : TweenIt
 	public override void OnActionComplete()
 	{
 		base.OnActionComplete();
-		Destroy(gameObject.GetComponent<TweenSequence>());
+		Destroy(this);
 	}
 }

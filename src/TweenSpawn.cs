@@ -22,6 +22,6 @@ public class TweenSpawn : TweenIt
 	public override void OnActionComplete()
 	{
 		base.OnActionComplete();
-		Destroy(gameObject.GetComponent<TweenSpawn>());
+		Destroy(this);
 	}
 }

@@ -85,9 +85,10 @@ public class ValnorexUtility
 
 	public static void DestroyLoadingIcon()
 	{
-		// The field keeps pointing at a destroyed object, which Unity compares equal to null, so
-		// the next show still creates a new one.
+		// Cleared now, since Destroy takes effect only at the end of the frame, so a show in the
+		// same frame still creates a new one.
 		GameObject.Destroy(mLoadingObject);
+		mLoadingObject = null;
 	}
 
     

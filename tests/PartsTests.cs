@@ -161,6 +161,23 @@ public class PartsTests
         Assert.Equal(65f, t.eulerAngles.z, 2);
     }
 
+    [Fact]
+    public void ASecondMoveOnAMovingObjectRunsBesideTheFirstAndEachRemovesItself()
+    {
+        Engine.Reset();
+        GameObject box = null;
+        Engine.BuildScene(() => box = new GameObject("Box"));
+
+        Tween.DoAction(Tween.MoveTo(box, new Vector3(4, 0, 0), 2f, 0f, TweenType.LINEAR));
+        RunTo(0.5f);
+        Tween.DoAction(Tween.MoveTo(box, new Vector3(0, 4, 0), 0.5f, 0f, TweenType.LINEAR));
+        RunTo(1.2f);
+        Assert.Single(box.GetComponents<TweenMove>());                // the short one is done and gone
+        RunTo(2.5f);
+        Assert.Equal(new Vector3(4, 0, 0), box.transform.position);    // the long one still got there
+        Assert.Empty(box.GetComponents<TweenMove>());
+    }
+
     static void RunTo(float time)
     {
         while (Time.time < time) Engine.Step(0.05f);

@@ -27,7 +27,7 @@ namespace UnityEngine
     }
 
     /// <summary>Fetches a URL (or a file:// path) in the background.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         volatile bool mDone;
         public bool isDone { get { return mDone; } }
@@ -47,6 +47,8 @@ namespace UnityEngine
                 mDone = true;
             });
         }
+
+        public void Dispose() { }
     }
 }
 
