@@ -349,7 +349,9 @@ public class GameOver : MonoBehaviour, IValnorexMultiplayer
         AnalyticsHandler.Instance.LogEvent("BtnClick","Clicked","NewMatch",1);
         AudioManager.pAudioManager.OnBtnClick();
 
-        if (GlobalContext.opponentId == "AI")
+        // Start has already cleared the opponent id of a match against the AI, so the handler itself
+        // tells.
+        if (AIHandler.Instance != null)
         {
             AppWarpHandler.Instance.UnloadAIHandler();
         }

@@ -35,8 +35,10 @@ public class ObCounter : MonoBehaviour
             {
                 // A tick sound plays on every step.
                 AudioManager.pAudioManager.AddSound(_ScoreCounter);
-                _MinScore += _MaxIncrement;
-                _AddScore -= _MaxIncrement;
+                // The last step adds only what is left, so the count never passes the total.
+                int step = Mathf.Min(_MaxIncrement, _AddScore);
+                _MinScore += step;
+                _AddScore -= step;
                 --mUpdateCount;
                 _Text.text = _MinScore.ToString();
             }

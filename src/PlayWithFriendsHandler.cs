@@ -192,12 +192,10 @@ public class PlayWithFriendsHandler : MonoBehaviour, IValnorexMultiplayer
 	//method to invite another user
 	public void Invite(string appWarpUserName, string localFbName, string receiverfbName)
 	{
-		// The loading overlay appears even when the request is refused below, and it stays over
-		// the dialog in that case.
-		SetLoading("Invite Sent To " + receiverfbName + "\n Waiting for reply!");
-		
+		// The loading overlay shows only while an invite is out; a refused request gets a dialog.
 		if(currentStatus == GameStatus.eNone)
 		{
+			SetLoading("Invite Sent To " + receiverfbName + "\n Waiting for reply!");
 			currentStatus = GameStatus.eInviteSent;
 			// The category is read from PlayerPrefs, so it must be chosen before inviting. The
 			// receiver stores the same keys in OnAccept.
@@ -242,7 +240,10 @@ public class PlayWithFriendsHandler : MonoBehaviour, IValnorexMultiplayer
 		SendMessage(SenderName, "Accept", "PlayWithFriend", MsgType.STRING, this.GetType());
 
 		UISelectFriends objFriendsList = GameObject.FindObjectOfType<UISelectFriends>();
-		Destroy(objFriendsList.gameObject);
+		if(objFriendsList != null)
+		{
+			Destroy(objFriendsList.gameObject);
+		}
 	}
 
 	void OnReject(string senderName)

@@ -111,7 +111,8 @@ public class QAGameManager : MonoBehaviour, IValnorexMultiplayer
 		}
 		else
 		{
-
+			// A failed fetch ends matchmaking as a lost connection does.
+			DialogBox.Show("Internet Connection Lost! Try Again Later.", new object[] { "Ok", "ConnectionLostOk", mMessageObject });
 		}
 	}
 
@@ -166,7 +167,7 @@ public class QAGameManager : MonoBehaviour, IValnorexMultiplayer
 		}
 		else
 		{
-
+			DialogBox.Show("Internet Connection Lost! Try Again Later.", new object[] { "Ok", "ConnectionLostOk", mMessageObject });
 		}
 	}
 	#endregion

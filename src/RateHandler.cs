@@ -44,6 +44,10 @@ public class RateHandler : MonoBehaviour
 	void OnNowBtnClicked()
 	{
 		PlayerPrefs.SetInt ("RateDone", 1);
+#if UNITY_IOS
+		Application.OpenURL(_iOS_URL);
+#else
 		Application.OpenURL(_android_URL);
+#endif
 	}
 }

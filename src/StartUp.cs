@@ -91,8 +91,8 @@ public class StartUp : MonoBehaviour
                 Initialize();
             }
 
-            // Shown on every online path; it is removed only in GetProfilePicComplete or
-            // OnConnectFailed, so failed web calls leave it visible.
+            // Shown on every online path; it is removed in GetProfilePicComplete or
+            // OnConnectFailed, which a failed web call also reaches.
             ValnorexUtility.ShowLoadingIcon();
         }
         else
@@ -205,7 +205,7 @@ public class StartUp : MonoBehaviour
 
     /// <summary>
     /// Create-user success chains into the profile fetch, whose success chains into the AppWarp
-    /// connect; failures do nothing.
+    /// connect; a failure ends the login as a failed connect does.
     /// </summary>
     private void WebServiceCallback(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData)
     {
@@ -236,7 +236,7 @@ public class StartUp : MonoBehaviour
         }
         else
         {
-
+            OnConnectFailed();
         }
     }
 

@@ -314,7 +314,7 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 	{
 		AudioManager.pAudioManager.AddSound(_OpponentLeftGame);
         SetPreviousRankAndLevel();
-        mOpponentDisconnected = false;
+        mOpponentDisconnected = true;
         _PlayerTimer.StopTimer();
         _OpponentTimer.StopTimer();
         DialogBox.Show("Opponent Got Disconnected! \n You won the game",
@@ -416,8 +416,7 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
     }
 
     /// <summary>
-    /// Failures are ignored, so on a failed call the loading icon stays up and the chain stops at
-    /// that step.
+    /// A failed call takes the loading icon down and ends the game as a lost connection does.
     /// </summary>
     private void WebServiceCallback(WsWebServiceType type,WsWebServiceSuccessType successType,
         string data,object userData)
@@ -482,7 +481,8 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
         }
         else
         {
-
+            ValnorexUtility.DestroyLoadingIcon();
+            LostInternetConnectionDelegate(false);
         }
     }
 
@@ -735,7 +735,7 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 
 		mAnswerCount++;
 
-		if(mAnswerCount == 2)
+		if(mAnswerCount == 2 && mQuestionLoaded)
 		{
 			mQuestionLoaded = false;
 			StartCoroutine(LoadNextQuestion());
@@ -787,7 +787,7 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 		// Retries until the pick is not the correct option's 0-based index.
 		do
 		{
-			randNo = UnityEngine.Random.Range(0,3);
+			randNo = UnityEngine.Random.Range(0,4);
 		}while(randNo == mCorrectOption-1);
 
 		_OptionList[randNo].transform.GetChild(2).GetComponent<Image>().enabled = true;

@@ -137,9 +137,7 @@ public class UIMatchMaking : MonoBehaviour, IValnorexMultiplayer
         _OpponentProfilePic.sprite = lUser.mUserImage;
         _OpponentName.text = lUser.mProfileData.mUserName;
 
-        // Opponent values are passed to SetRankSlider in a different way than the player's, which
-        // uses total points.
-        SetRankSlider(_OpponentLevelProgress, lUser.mProfileData.mRankData, lUser.mProfileData.mGameLevel);
+        SetRankSlider(_OpponentLevelProgress, lUser.mProfileData.mRankData, lUser.mProfileData.mTotalPoints);
         _OpponentLevel.text = lUser.mProfileData.mRankData.mRank;
 
         _OpponentProfilePic.gameObject.GetComponent<Rotate>().enabled = false;
@@ -214,6 +212,10 @@ public class UIMatchMaking : MonoBehaviour, IValnorexMultiplayer
                     FBHandler.Instance.GetProfilePicOfId(lUserProfile.mFBId, GetProfilePicComplete);
                 }
             }
+        }
+        else
+        {
+            LostInternetConnectionDelegate(false);
         }
     }
 
@@ -330,6 +332,8 @@ public class UIMatchMaking : MonoBehaviour, IValnorexMultiplayer
     }
     void ConnectionLostOk()
     {
+        // Leaves the room and ends the question loading too, as the other ways out do.
+        QuitGame(false);
         ScreenManager.Instance.LoadScreen("PfUIMainMenu");
         Destroy(gameObject);
     }

@@ -20,7 +20,7 @@ public class ValnorexPlayer : MonoBehaviour, IValnorexNetworkPlayer
     public bool pIsLocal
     {
         get { return mIsLocal; }
-        set { mIsLocal = true; }
+        set { mIsLocal = value; }
     }
 
     public string pUserID

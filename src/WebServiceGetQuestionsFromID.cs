@@ -8,9 +8,7 @@ public class WebServiceGetQuestionsFromID : WebServiceObject
 	{
 		mWebServiceData.mWebServiceType = webServiceType;
 
-        // Starts null; appending to null gives a string, but with no IDs it stays null and TrimEnd
-        // throws.
-        string strIDs = null;
+        string strIDs = string.Empty;
         for (int i=0; i<questionIDs.mQuestionsData.mQuestionID.Length; i++)
         {
             strIDs += questionIDs.mQuestionsData.mQuestionID[i].mID.ToString() + ",";

@@ -53,14 +53,13 @@ public class WebServiceObject
 
             float dStartTime = Time.time;
             yield return wwwRequest.Send();
-            // Success is reported whenever the request finishes, including network or HTTP errors,
-            // so callers must check the text themselves.
+            // A network or HTTP error is reported as WS_FAILED, with whatever text came back.
             if (wwwRequest.isDone)
             {
                 float dEndTime = Time.time;
                 mIsCompleted = true;
                 // Unlike DoGet, there is no null check, so a post needs a callback.
-                mWebServiceData.mCallback(mWebServiceData.mWebServiceType, WsWebServiceSuccessType.WS_SUCCESS, wwwRequest.downloadHandler.text, mWebServiceData.mUserData);
+                mWebServiceData.mCallback(mWebServiceData.mWebServiceType, string.IsNullOrEmpty(wwwRequest.error) ? WsWebServiceSuccessType.WS_SUCCESS : WsWebServiceSuccessType.WS_FAILED, wwwRequest.downloadHandler.text, mWebServiceData.mUserData);
                 mTotalTimeForAws += (dEndTime - dStartTime);
             }
         }
@@ -83,7 +82,7 @@ public class WebServiceObject
                 mIsCompleted = true;
                 if (mWebServiceData.mCallback != null)
                 {
-                    mWebServiceData.mCallback(mWebServiceData.mWebServiceType, WsWebServiceSuccessType.WS_SUCCESS, wwwRequest.downloadHandler.text, mWebServiceData.mUserData);
+                    mWebServiceData.mCallback(mWebServiceData.mWebServiceType, string.IsNullOrEmpty(wwwRequest.error) ? WsWebServiceSuccessType.WS_SUCCESS : WsWebServiceSuccessType.WS_FAILED, wwwRequest.downloadHandler.text, mWebServiceData.mUserData);
                 }
                 mTotalTimeForAws += (dEndTime - dStartTime);
             }

@@ -15,6 +15,7 @@ public enum WsWebServiceType
 public enum WsWebServiceSuccessType
 {
 	WS_SUCCESS,
+	WS_FAILED,
 }
 
 public delegate void WebServiceDelegate(WsWebServiceType type, WsWebServiceSuccessType successType, string data, object userData);

@@ -194,6 +194,8 @@ public class FriendTests
         bob.Do("click Ann");
         Assert.True(bob.WaitFor("clicked Ann"), bob.Output);
         Assert.True(Game.RunUntil(() => Game.Shows("Bob is inviting you to play the game of neutral."), 10f), Game.Screen());
+        Game.Do("click Bob");   // while his invitation is open, none goes out and nothing waits
+        Assert.DoesNotContain("Invite Sent", Game.Screen());
         Game.RealTime = false;
         Game.Run(15f);
         Assert.Contains("Bob is inviting you", Game.Screen());

@@ -119,6 +119,16 @@ public static class Game
     }
 }
 
+/// <summary>While it lives, the game's web requests go to a closed port, as when the API is down.</summary>
+public sealed class ApiDown : WebServiceObject, IDisposable
+{
+    readonly string mUrl = mURL;
+
+    public ApiDown() { mURL = "http://127.0.0.1:1/api"; }
+
+    public void Dispose() { mURL = mUrl; }
+}
+
 /// <summary>A second player: the start in its own process, driven by device commands on its input.</summary>
 public sealed class Peer : IDisposable
 {

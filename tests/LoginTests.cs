@@ -23,6 +23,14 @@ public class LoginTests
     public void LoggingInShowsThePlayersMainMenu()
     {
         Game.Start("7001:Lena");
+        using (new ApiDown())   // a failed call ends the login with a dialog, and OK starts it again
+        {
+            Game.Do("click Login");
+            Assert.True(Game.RunUntil(() => Game.Shows("Message: Connection Error!"), 10f), Game.Screen());
+            Assert.False(Loading());
+            Game.Do("click OK");
+            Assert.True(Game.RunUntil(() => Game.Active("Login") != null, 5f), Game.Screen());
+        }
         Assert.Contains("clicked Login", Device.Click("Login"));
         Game.Run(0.1f);
         Assert.True(Loading());

@@ -42,6 +42,7 @@ public class MatchTests
 
         Game.Do("click New Match");
         MainMenu();
+        Assert.Null(Find<AIHandler>());
         Shows("RankSlider: " + (score + 500) + " ");   // the win's 500 went into the submission
         Assert.DoesNotContain("[Exception]", log.ToString());
     }
@@ -95,6 +96,41 @@ public class MatchTests
         Assert.Equal(score.ToString(), g._PlayerScore.text);
         WaitQuestion(3);
         AssertUsed(g);
+
+        // Q3: the opponent's clock runs out here, and its answer comes in only after the reveal began.
+        Game.Do("click Option" + Correct());
+        g._OpponentTimer.pCurrentTime = g._OpponentTimer._MaxTimeInSeconds;
+        Game.Run(0.1f);
+        g.OnOpponentOption(1, 14f);
+        Game.Run(2.5f);
+        Assert.StartsWith("Q4.", g._Question.text);
+        Assert.DoesNotContain("[Exception]", log.ToString());
+    }
+
+    [Fact]
+    public void AFailedApiCallInMatchmakingOrAtTheEndLeavesTheMatchWithADialog()
+    {
+        StartMatch("9105:Rei", "MIXED BAG");
+        using Log log = new Log();
+        using (new ApiDown())   // the questions can't be fetched
+        {
+            Assert.True(Game.RunUntil(() => Game.Shows("Message: Internet Connection Lost! Try Again Later."), 40f), Game.Screen());
+            Game.Do("click Ok");
+            MainMenu();
+        }
+
+        // The score can't be submitted.
+        NewRandom("MIXED BAG");
+        PlayQuestions(true, 4);
+        WaitQuestion(5);
+        using (new ApiDown())
+        {
+            Game.Do("click Option" + Correct());
+            Assert.True(Game.RunUntil(() => Game.Shows("Message: Internet Connection Lost! Try Again Later."), 20f), Game.Screen());
+            Assert.DoesNotContain("input blocked", Game.Screen());
+            Game.Do("click Ok");
+            MainMenu();
+        }
         Assert.DoesNotContain("[Exception]", log.ToString());
     }
 

@@ -91,6 +91,8 @@ public class TwoPlayerTests
         {
             Meet(dan, "Dan", "Cat");
             PlayThrough(dan);
+            Assert.True(Game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ObCounter>() == null, 20f));
+            int danTotal = Num(Game.Screen(), "OpponentScore");
             Click("Rematch");
             Assert.True(dan.Shows("Message: Cat sent you a rematch request?"), dan.Output);
             PeerClick(dan, "Decline");
@@ -102,6 +104,7 @@ public class TwoPlayerTests
             Click("NewMatch");
             PeerClick(dan, "NewMatch");
             Meet(dan, "Dan", "Cat");
+            Assert.Contains("OpponentRankSlider: " + danTotal + " ", Game.Screen());   // his points, in his rank's range
             PlayThrough(dan);
             Assert.Contains("[Rematch]" + NL, Game.Screen());
             PeerClick(dan, "NewMatch");

@@ -68,6 +68,7 @@ namespace UnityEngine
         public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Abs(float f) { return Math.Abs(f); }
+        public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
     }
 }
