@@ -162,6 +162,25 @@ public class TwoPlayerTests
             Game.Run(3f);
             Meet(finn, "Finn", "Eve");
             Assert.True(Game.RunUntil(() => Game.Shows("Question: Q1."), 20f), Game.Screen());
+
+            // Eve forfeits, and her network drops while she waits alone in matchmaking; after Ok
+            // and the network's return, her next match starts against the computer.
+            Game.Do("key Escape");
+            Click("Yes");
+            Game.Run(1.5f);
+            Click(Category);
+            Click("Go");
+            Click("Random");
+            Game.Do("net off");
+            Assert.True(Game.RunUntil(() => Game.Shows("Message: Internet Connection Lost! Try Again Later."), 5f), Game.Screen());
+            Click("Ok");
+            Game.Do("net on");
+            Game.Run(3f);
+            Click(Category);
+            Click("Go");
+            Click("Random");
+            Game.RealTime = false;
+            Assert.True(Game.RunUntil(() => Game.Shows("Question: Q1."), 40f), Game.Screen());
         }
         finally { Game.Do("quit"); }
     }
