@@ -859,9 +859,10 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 
 				int randNo;
 
+				// Draws as the opponent's cut did, so both sides' random sequences stay the same.
 				do
 				{
-					randNo = UnityEngine.Random.Range(0,3);
+					randNo = UnityEngine.Random.Range(0,4);
 				}while(randNo == mCorrectOption-1);
 			}
 			else if(powerUpName == "PowerUpTime")
