@@ -28,73 +28,61 @@ namespace AssemblyCSharp
 		public void onGetMoveHistoryDone (byte result, MoveEvent[] moves)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGetMoveHistoryDone";
 		}
 
 		public void onSendMoveDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSendMoveDone";
 		}
 
 		public void onSetNextTurnDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSetNextTurnDone";
 		}
 
 		public void onStartGameDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onStartGameDone";
 		}
 
 		public void onStopGameDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onStopGameDone";
 		}
 
 		public void onChatReceived (ChatEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onChatReceived";
 		}
 
 		public void onGameStarted (string sender, string roomId, string nextTurn)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGameStarted";
 		}
 
 		public void onGameStopped (string sender, string roomId)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGameStopped";
 		}
 
 		public void onMoveCompleted (com.shephertz.app42.gaming.multiplayer.client.events.MoveEvent moveEvent)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onMoveCompleted";
 		}
 
 		public void onNextTurnRequest (string lastTurn)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onNextTurnRequest";
 		}
 
 		public void onPrivateChatReceived (string sender, string message)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onPrivateChatReceived";
 		}
 
 		public void onPrivateUpdateReceived (string sender, byte[] update, bool fromUdp)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onPrivateUpdateReceived";
 			// Private updates go on to the handler with their sender and whether they arrived over
 			// UDP.
 			AppWarpHandler.Instance.OnPrivateUpdateReceived (sender, update, fromUdp);
@@ -103,38 +91,32 @@ namespace AssemblyCSharp
 		public void onRoomCreated (RoomData eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onRoomCreated";
 		}
 
 		public void onRoomDestroyed (RoomData eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onRoomDestroyed";
 		}
 
 		public void onUpdatePeersReceived (UpdateEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUpdatePeersReceived";
 		}
 
 		public void onUserChangeRoomProperty (RoomData roomData, string sender, Dictionary<string, System.Object> properties, Dictionary<string, string> lockedPropertiesTable)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserChangeRoomProperty";
 		}
 
 		public void onUserJoinedLobby (LobbyData eventObj, string username)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserJoinedLobby";
 
 		}
 
 		public void onUserJoinedRoom (RoomData eventObj, string username)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserJoinedRoom";
 			// A join notice carries no full player list, so the live room info is requested.
 			// onGetLiveRoomInfoDone then decides whether the room now holds two players.
 			AppWarpHandler.Instance.GetWarpClientWrapper.GetLiveRoomInfo (eventObj.getId ());
@@ -143,13 +125,11 @@ namespace AssemblyCSharp
 		public void onUserLeftLobby (LobbyData eventObj, string username)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserLeftLobby";
 		}
 
 		public void onUserLeftRoom (RoomData eventObj, string username)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserLeftRoom";
 
 			// Only the stored opponent leaving is reported. Other users leaving are counted and
 			// ignored. opponentName is set in onGetLiveRoomInfoDone.
@@ -162,51 +142,43 @@ namespace AssemblyCSharp
 		public void onUserPaused (string locid, bool isLobby, string username)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserPaused";
 		}
 
 		public void onUserResumed (string locid, bool isLobby, string username)
 		{
 
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUserResumed";
 		}
 
 		public void onSendPrivateUpdateDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSendPrivateUpdateDone";
 		}
 
 		public void onSendUpdateDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSendUpdateDone";
 		}
 
 		public void onSendChatDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "ChatRequestListener";
 		}
 
 		public void onSendPrivateChatDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSendPrivateChatDone";
 		}
 
 		public void onGetLiveLobbyInfoDone (LiveRoomInfoEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGetLiveLobbyInfoDone";
 
 		}
 
 		public void onJoinLobbyDone (LobbyEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onJoinLobbyDone";
 
 			// A missing PlayWithFriend key reads as 0, so matchmaking is the default. Only the
 			// value 1 takes the friend path.
@@ -220,13 +192,11 @@ namespace AssemblyCSharp
 		public void onLeaveLobbyDone (LobbyEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onLeaveLobbyDone";
 		}
 
 		public void onSubscribeLobbyDone (LobbyEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSubscribeLobbyDone";
 
 			// The lobby is subscribed first and joined only after that succeeds. onJoinLobbyDone
 			// then starts the room step.
@@ -236,13 +206,11 @@ namespace AssemblyCSharp
 		public void onUnSubscribeLobbyDone (LobbyEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUnSubscribeLobbyDone";
 		}
 
 		public void onCreateRoomDone (RoomEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onCreateRoomDone";
 
 			// The created room's id goes into slot 0. The creator then joins its own room, so it
 			// passes through onJoinRoomDone like any joiner.
@@ -256,25 +224,21 @@ namespace AssemblyCSharp
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
 			// Clearing the flag lets the next room load a game again.
 			mLoaded = false;
-			string error = "onDeleteRoomDone";
 		}
 
 		public void onGetAllRoomsDone (AllRoomsEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGetAllRoomsDone";
 		}
 
 		public void onGetLiveUserInfoDone (LiveUserInfoEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGetLiveUserInfoDone";
 		}
 
 		public void onGetMatchedRoomsDone (MatchedRoomsEvent matchedRoomsEvent)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGetMatchedRoomsDone";
 		}
 
 
@@ -296,13 +260,11 @@ namespace AssemblyCSharp
 		public void onSetCustomUserDataDone (LiveUserInfoEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSetCustomUserDataDone";
 		}
 
 		public void onGetLiveRoomInfoDone (LiveRoomInfoEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onGetLiveRoomInfoDone";
 
 			if (eventObj.getJoinedUsers() != null) {
 				
@@ -369,25 +331,21 @@ namespace AssemblyCSharp
 		public void onLeaveRoomDone (RoomEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onLeaveRoomDone";
 		}
 
 		public void onLockPropertiesDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onLockPropertiesDone";
 		}
 
 		public void onSetCustomRoomDataDone (LiveRoomInfoEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSetCustomRoomDataDone";
 		}
 
 		public void onSubscribeRoomDone (RoomEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onSubscribeRoomDone";
 
 			// The friend room is set up only by the owner, only in friend mode, and only after the
 			// room subscription has completed.
@@ -399,25 +357,21 @@ namespace AssemblyCSharp
 		public void onUnlockPropertiesDone (byte result)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUnlockPropertiesDone";
 		}
 
 		public void onUnSubscribeRoomDone (RoomEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUnSubscribeRoomDone";
 		}
 
 		public void onUpdatePropertyDone (LiveRoomInfoEvent lifeLiveRoomInfoEvent)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onUpdatePropertyDone";
 		}
 
 		public void onConnectDone (ConnectEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onConnectDone";
 
 			// Any result other than SUCCESS is treated as a failed connection.
 			if (eventObj.getResult () == WarpResponseResultCode.SUCCESS) {
@@ -432,13 +386,11 @@ namespace AssemblyCSharp
 		public void onDisconnectDone (ConnectEvent eventObj)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onDisconnectDone";
 		}
 
 		public void onInitUDPDone (byte resultCode)
 		{
 			AppWarpHandler.Instance.IncrementReceivedMessages ();
-			string error = "onInitUDPDone";
 		}
 	}
 }
