@@ -236,11 +236,8 @@ public class FBHandler : MonoBehaviour
 
     public void HandleResult(IResult result)
     {
-        string status = string.Empty;
-
         if (result == null)
         {
-            status = "Null Response\n";
             return;
         }
 
@@ -288,11 +285,8 @@ public class FBHandler : MonoBehaviour
     /// </summary>
     public void ShareScreenCallback(IResult result)
     {
-        string status = string.Empty;
-
         if (result == null)
         {
-            status = "Null Response\n";
             ValnorexUtility.DestroyLoadingIcon();
             return;
         }
