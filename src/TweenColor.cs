@@ -162,10 +162,7 @@ public class TweenColor : TweenIt
 	
 	private Color TweenMotion(float t, Color b, Color c, float d)
 	{
-		Color retValue;
-		retValue = GetTween (t, b, c, d);    
-		
-		return retValue;
+		return GetTween (t, b, c, d);
 	}
 	
 	private Color GetTween (float t, Color b, Color c, float d)

@@ -96,8 +96,7 @@ public class TweenScale : TweenIt
 	
 	private Vector3 TweenMotion(float t, Vector3 b, Vector3 c, float d)
 	{
-		Vector3 value = GetTween(t, b, c, d);
-		return value;
+		return GetTween(t, b, c, d);
 	}
 	
 	private Vector3 GetTween (float t, Vector3 b, Vector3 c, float d)

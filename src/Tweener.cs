@@ -21,7 +21,7 @@ public class Tweener : MonoBehaviour
 		gameObject.SetActive(true);
 		// One slot per action, in list order. A type the switch does not handle leaves its slot
 		// null.
-		TweenIt[] _tween = new TweenIt[_ActionList.Length];
+		TweenIt[] tweens = new TweenIt[_ActionList.Length];
 		for (int i=0; i<_ActionList.Length; i++)
 		{
 			switch (_ActionList[i]._ActionType)
@@ -30,72 +30,60 @@ public class Tweener : MonoBehaviour
 					// Move points go through the main camera into screen coordinates, so a main
 					// camera must exist. Scale and rotation use the editor vectors as given.
 					Vector3 endPt = Camera.main.WorldToScreenPoint(_ActionList[i]._EndPt);
-					TweenMove movby = Tween.MoveBy(gameObject, endPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = movby;
+					tweens[i] = Tween.MoveBy(gameObject, endPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.MOVETO:
 					endPt = Camera.main.WorldToScreenPoint(_ActionList[i]._EndPt);
-					TweenMove movto = Tween.MoveTo(gameObject, endPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = movto;
+					tweens[i] = Tween.MoveTo(gameObject, endPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.MOVEFROM:
 					Vector3 startPt = Camera.main.WorldToScreenPoint(_ActionList[i]._StartPt);
-					TweenMove movfrm = Tween.MoveFrom(gameObject, startPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = movfrm;
+					tweens[i] = Tween.MoveFrom(gameObject, startPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.SCALEBY:
 					// For scale and rotation, _EndPt is the change for the BY actions and the
 					// target for the TO actions.
-					TweenScale scaleby = Tween.ScaleBy(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = scaleby;
+					tweens[i] = Tween.ScaleBy(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.SCALETO:
-					TweenScale scaleto = Tween.ScaleTo(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = scaleto;
+					tweens[i] = Tween.ScaleTo(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.SCALEFROM:
-					TweenScale scalefrm= Tween.ScaleFrom(gameObject, _ActionList[i]._StartPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = scalefrm;
+					tweens[i] = Tween.ScaleFrom(gameObject, _ActionList[i]._StartPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 					
 				case ActionType.ROTATEBY:
-					TweenRotate rotby = Tween.RotateBy(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = rotby;
+					tweens[i] = Tween.RotateBy(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.ROTATETO:
-					TweenRotate rotto = Tween.RotateTo(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = rotto;
+					tweens[i] = Tween.RotateTo(gameObject, _ActionList[i]._EndPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.ROTATEFROM:
-					TweenRotate rotfrm= Tween.RotateFrom(gameObject, _ActionList[i]._StartPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = rotfrm;
+					tweens[i] = Tween.RotateFrom(gameObject, _ActionList[i]._StartPt, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.COLORBY:
-					TweenColor colby = Tween.ColorBy(gameObject, _ActionList[i]._EndColor, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = colby;
+					tweens[i] = Tween.ColorBy(gameObject, _ActionList[i]._EndColor, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.COLORTO:
-					TweenColor colto = Tween.ColorTo(gameObject, _ActionList[i]._EndColor, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = colto;
+					tweens[i] = Tween.ColorTo(gameObject, _ActionList[i]._EndColor, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 
 				case ActionType.COLORFROM:
-					TweenColor colfrm = Tween.ColorFrom(gameObject, _ActionList[i]._StartColor, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
-					_tween[i] = colfrm;
+					tweens[i] = Tween.ColorFrom(gameObject, _ActionList[i]._StartColor, _ActionList[i]._Time, _ActionList[i]._Delay, _ActionList[i]._tweenType);
 					break;
 			}
 		}
 		// All tweens start together through a spawn attached to this object.
-		TweenSpawn spawn = Tween.Spawn(gameObject, _tween);
+		TweenSpawn spawn = Tween.Spawn(gameObject, tweens);
 		Tween.DoAction(spawn);
 	}
 }
