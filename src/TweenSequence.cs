@@ -9,22 +9,21 @@ public class TweenSequence : TweenIt
 	}
 
 	/// <summary>
-	/// The parameter hides the field, so the array passed here runs, not the one stored by
-	/// Sequence.
+	/// The array passed here runs, not the one stored by Sequence.
 	/// </summary>
-	public void startAction(TweenIt[] mTweenList)
+	public void startAction(TweenIt[] tweenList)
 	{
-		StartCoroutine(DoAction(mTweenList));
+		StartCoroutine(DoAction(tweenList));
 	}
 
-	IEnumerator DoAction(TweenIt[] mTweenList)
+	IEnumerator DoAction(TweenIt[] tweenList)
 	{
-		for (int i=0; i<mTweenList.Length; i++)
+		for (int i=0; i<tweenList.Length; i++)
 		{
-			Tween.DoAction(mTweenList[i]);
+			Tween.DoAction(tweenList[i]);
 			// Each item gets its delay plus its duration before the next one starts. An empty
 			// array completes at once.
-			yield return new WaitForSeconds(mTweenList[i].mDelay + mTweenList[i].mDuration);
+			yield return new WaitForSeconds(tweenList[i].mDelay + tweenList[i].mDuration);
 		}
 		OnActionComplete();
 	}

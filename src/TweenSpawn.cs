@@ -10,11 +10,11 @@ public class TweenSpawn : TweenIt
 	/// <summary>
 	/// Starts every item in the same frame and removes itself right away, without waiting for them.
 	/// </summary>
-	public void startAction(TweenIt[] mTweenList)
+	public void startAction(TweenIt[] tweenList)
 	{
-		for (int i=0; i<mTweenList.Length; i++)
+		for (int i=0; i<tweenList.Length; i++)
 		{
-			Tween.DoAction(mTweenList[i]);
+			Tween.DoAction(tweenList[i]);
 		}
 		OnActionComplete();
 	}
