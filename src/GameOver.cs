@@ -75,12 +75,12 @@ public class GameOver : MonoBehaviour, IValnorexMultiplayer
 
         InitializeGameOver();
 
-        ValnorexGameManager _gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
+        ValnorexGameManager gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
         // Current_Streaks arrives as a string and is parsed here, so text that is not a number
         // throws.
-        if (int.Parse(_gameManager.pScoreData.Data.Current_Streaks) >= 2)
+        if (int.Parse(gameManager.pScoreData.Data.Current_Streaks) >= 2)
         {
-            _PlayerStreaks.text = _gameManager.pScoreData.Data.Current_Streaks + " Winning Streaks";
+            _PlayerStreaks.text = gameManager.pScoreData.Data.Current_Streaks + " Winning Streaks";
         }
         SetBadges(GlobalContext.mUserId, _StarsDataPlayer);
         UserProfile profile = ProfileManager.GetInstance().GetProfile(true);
@@ -127,11 +127,10 @@ public class GameOver : MonoBehaviour, IValnorexMultiplayer
 
     private void SetPlayerLevel(Image levelProgress, LevelData levelData, int totalScore)
     {
-        ValnorexGameManager _gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
-        if (_gameManager.pScoreData.Data.Is_level_changed == 1)
+        ValnorexGameManager gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
+        if (gameManager.pScoreData.Data.Is_level_changed == 1)
         {
-             float currentFill = 1;
-             levelProgress.fillAmount = currentFill;
+             levelProgress.fillAmount = 1;
              // When the level changed, the bar is filled first and animates from the stored
              // pre-match level points against the stored old level range; PlayerPrefs must hold
              // MinLevelPts and MaxLevelPts, and equal values divide by zero.
@@ -472,7 +471,7 @@ public class GameOver : MonoBehaviour, IValnorexMultiplayer
 
     public void SetBadges(string userName, StarsTitle[] starsTitle)
     {
-        ValnorexGameManager _gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
+        ValnorexGameManager gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
 
         UserAchievements achievements = AchievementManager.GetInstance().GetUserAchievements( userName );
         for (int i = 0; i < starsTitle.Length; i++)
@@ -523,13 +522,13 @@ public class GameOver : MonoBehaviour, IValnorexMultiplayer
             }
             // A badge pulses only if it was changed in this match and its title matches, compared
             // without regard to case.
-            if (_gameManager.pScoreData.Data.Is_badge_changed == 1 && _gameManager.pScoreData.Data.Badge_title.ToUpper() == starsTitle[i]._StarsTitle.ToUpper())
+            if (gameManager.pScoreData.Data.Is_badge_changed == 1 && gameManager.pScoreData.Data.Badge_title.ToUpper() == starsTitle[i]._StarsTitle.ToUpper())
             {
                 starsTitle[i]._StarsImage.gameObject.GetComponent<Tweener>().enabled=true;
             }
             // This sits inside the loop, so the rank animation is scheduled once per badge slot;
             // with no badge slots it never runs.
-            if (_gameManager.pScoreData.Data.Is_rank_changed == 1)
+            if (gameManager.pScoreData.Data.Is_rank_changed == 1)
             {
                 Invoke("RankUpdatedAnimation",2f);
             }
@@ -545,10 +544,10 @@ public class GameOver : MonoBehaviour, IValnorexMultiplayer
 
     public void SetRankSliderPlayer(Slider slider, RankData rankData, int totalPoints)
     {
-        ValnorexGameManager _gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
+        ValnorexGameManager gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
         // On a rank change the slider shows the old rank range full, then the coroutine resets it
         // to the new rank range after three seconds.
-        if (_gameManager.pScoreData.Data.Is_rank_changed == 1)
+        if (gameManager.pScoreData.Data.Is_rank_changed == 1)
         {
 
             slider.minValue = PlayerPrefs.GetInt("MinRankPts");

@@ -69,18 +69,18 @@ public class QAGameManager : MonoBehaviour, IValnorexMultiplayer
 		int randomSeed = Random.Range(1, 1000);
 		Random.InitState(randomSeed);
 		SendMessage(GlobalContext.opponentName, randomSeed.ToString(), "RandomSeed", MsgType.INTEGER,this.GetType());
-		UserProfile mUserProfile = ProfileManager.GetInstance().GetProfile(false);
+		UserProfile userProfile = ProfileManager.GetInstance().GetProfile(false);
 		WebServiceGetQuestionIDs ws = new WebServiceGetQuestionIDs();
 
 		// "MIXED BAG" in any letter case sends a null category, so questions are not limited to
 		// one category.
 		if(PlayerPrefs.GetString( "SelectedCategory" ).ToUpper() == "MIXED BAG")
 		{
-			ws.GetQuestions(WsWebServiceType.WS_GET_QUESTION_IDS, null, mUserProfile.mProfileData.mGameLevel.ToString(), WebServiceGetQuestionIDsCallback);
+			ws.GetQuestions(WsWebServiceType.WS_GET_QUESTION_IDS, null, userProfile.mProfileData.mGameLevel.ToString(), WebServiceGetQuestionIDsCallback);
 		}
 		else
 		{
-            ws.GetQuestions(WsWebServiceType.WS_GET_QUESTION_IDS, PlayerPrefs.GetString("SelectedCategory"), mUserProfile.mProfileData.mGameLevel.ToString(), WebServiceGetQuestionIDsCallback);
+            ws.GetQuestions(WsWebServiceType.WS_GET_QUESTION_IDS, PlayerPrefs.GetString("SelectedCategory"), userProfile.mProfileData.mGameLevel.ToString(), WebServiceGetQuestionIDsCallback);
 		}
 
 

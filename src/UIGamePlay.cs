@@ -283,11 +283,11 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
             // can compare old and new values.
             SetPreviousRankAndLevel();
 
-            WebServicePostSubmitScore mWebServicePost = new WebServicePostSubmitScore();
-            mWebServicePost.SubmitScore(WsWebServiceType.WS_POST_SUBMIT_SCORE,GlobalContext.mUserId,PlayerPrefs.GetString("SelectedCategory"),hasWon,
+            WebServicePostSubmitScore webServicePost = new WebServicePostSubmitScore();
+            webServicePost.SubmitScore(WsWebServiceType.WS_POST_SUBMIT_SCORE,GlobalContext.mUserId,PlayerPrefs.GetString("SelectedCategory"),hasWon,
                         mQuestionArray.Length,mQuestionArray.Length * 15,scoreToSubmit,mPlayer.pNoOfCorrectAnswers,WebServiceCallback);
 
-			StartCoroutine(mWebServicePost.DoPost());
+			StartCoroutine(webServicePost.DoPost());
 
 		}
 		else
@@ -329,10 +329,10 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
         mOpponent.pScore = -1;
         mOpponent.pNoOfCorrectAnswers = 0;
 
-        WebServicePostSubmitScore mWebServicePost = new WebServicePostSubmitScore();
-        mWebServicePost.SubmitScore(WsWebServiceType.WS_POST_SUBMIT_SCORE, GlobalContext.mUserId, PlayerPrefs.GetString("SelectedCategory"), true,
+        WebServicePostSubmitScore webServicePost = new WebServicePostSubmitScore();
+        webServicePost.SubmitScore(WsWebServiceType.WS_POST_SUBMIT_SCORE, GlobalContext.mUserId, PlayerPrefs.GetString("SelectedCategory"), true,
                         mQuestionArray.Length, mQuestionArray.Length * 15, mPlayer.pScore + 500, mPlayer.pNoOfCorrectAnswers, WebServiceCallback);
-        StartCoroutine(mWebServicePost.DoPost());
+        StartCoroutine(webServicePost.DoPost());
     }
 
 	public void StopTimer()
@@ -410,9 +410,9 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 
     private void GetUserProfile()
     {
-        WebServiceGetUserProfile mWebServiceGetUserProfile = new WebServiceGetUserProfile();
-        mWebServiceGetUserProfile.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE,GlobalContext.mUserId,WebServiceCallback);
-        StartCoroutine(mWebServiceGetUserProfile.DoGet());
+        WebServiceGetUserProfile webServiceGetUserProfile = new WebServiceGetUserProfile();
+        webServiceGetUserProfile.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE,GlobalContext.mUserId,WebServiceCallback);
+        StartCoroutine(webServiceGetUserProfile.DoGet());
     }
 
     /// <summary>
@@ -425,31 +425,31 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
         {
             if (type == WsWebServiceType.WS_POST_SUBMIT_SCORE)
             {
-                ValnorexGameManager mGameManager = (ValnorexGameManager)(object)ValnorexNetworkGameManager.pInstance;
+                ValnorexGameManager gameManager = (ValnorexGameManager)ValnorexNetworkGameManager.pInstance;
 
-                mGameManager.pScoreData = ValnorexUtility.DesrializeXML<ScoreResult>(data);
+                gameManager.pScoreData = ValnorexUtility.DesrializeXML<ScoreResult>(data);
 
                 GetUserAchievement();
             }
             else if(type == WsWebServiceType.WS_GET_USER_PROFILE)
             {
-                UserProfile data1 = ValnorexUtility.DesrializeXML<UserProfile>(data);
+                UserProfile profile = ValnorexUtility.DesrializeXML<UserProfile>(data);
                 // Which branch runs depends on whose id the returned profile carries, not on the
                 // order of the requests.
-                if (data1.mProfileData.mUserId == GlobalContext.mUserId)
+                if (profile.mProfileData.mUserId == GlobalContext.mUserId)
                 {
-                    data1.mLocal = true;
-                    data1.mUserImage = _PlayerProfilePic.sprite;
-                    data1.mFBId = GlobalContext.fbid;
+                    profile.mLocal = true;
+                    profile.mUserImage = _PlayerProfilePic.sprite;
+                    profile.mFBId = GlobalContext.fbid;
 
                     ProfileManager.GetInstance().RemoveProfileData(ProfileManager.GetInstance().GetProfile(true));
-                    ProfileManager.GetInstance().AddProfileData(data1);
+                    ProfileManager.GetInstance().AddProfileData(profile);
 
                     if (GlobalContext.opponentId != "AI")
                     {
-                        WebServiceGetUserProfile mWebServiceGetUserProfile = new WebServiceGetUserProfile();
-                        mWebServiceGetUserProfile.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE, GlobalContext.opponentId, WebServiceCallback);
-                        StartCoroutine(mWebServiceGetUserProfile.DoGet());
+                        WebServiceGetUserProfile webServiceGetUserProfile = new WebServiceGetUserProfile();
+                        webServiceGetUserProfile.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE, GlobalContext.opponentId, WebServiceCallback);
+                        StartCoroutine(webServiceGetUserProfile.DoGet());
                     }
                     else
                     {
@@ -462,13 +462,13 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
                         Destroy(gameObject);
                     }
                 }
-                else if (data1.mProfileData.mUserId == GlobalContext.opponentId)
+                else if (profile.mProfileData.mUserId == GlobalContext.opponentId)
                 {
-                    data1.mLocal = false;
-                    data1.mUserImage = _OpponentProfilePic.sprite;
-                    data1.mFBId = GlobalContext.opponentId;
+                    profile.mLocal = false;
+                    profile.mUserImage = _OpponentProfilePic.sprite;
+                    profile.mFBId = GlobalContext.opponentId;
                     ProfileManager.GetInstance().RemoveProfileData(ProfileManager.GetInstance().GetProfile(false));
-                    ProfileManager.GetInstance().AddProfileData(data1);
+                    ProfileManager.GetInstance().AddProfileData(profile);
 
                     GameObject go = ScreenManager.Instance.LoadScreen("PfUIGameOver");
                     go.GetComponent<GameOver>().SetScore(mPlayer.pScore, mOpponent.pScore, mPlayer.pNoOfCorrectAnswers,
@@ -542,11 +542,11 @@ public class UIGamePlay : MonoBehaviour, IValnorexMultiplayer {
 	{
 		for(int i=0;i < optionList.Length;i++)
 		{
-			string   mQuestion = optionList[i];
+			string   option = optionList[i];
 
 			int rand = UnityEngine.Random.Range(i,optionList.Length);
 			optionList[i] = optionList[rand];
-			optionList[rand] = mQuestion;
+			optionList[rand] = option;
 
 		}
 		return optionList;

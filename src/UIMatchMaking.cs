@@ -261,9 +261,9 @@ public class UIMatchMaking : MonoBehaviour, IValnorexMultiplayer
 
             AudioManager.pAudioManager.AddSound(_OpponentJoined, false);
 
-            WebServiceGetUserProfile pWebServiceObject = new WebServiceGetUserProfile();
-            pWebServiceObject.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE, GlobalContext.opponentId, WebServiceCallback);
-            StartCoroutine(pWebServiceObject.DoGet());
+            WebServiceGetUserProfile webServiceGetUserProfile = new WebServiceGetUserProfile();
+            webServiceGetUserProfile.GetProfile(WsWebServiceType.WS_GET_USER_PROFILE, GlobalContext.opponentId, WebServiceCallback);
+            StartCoroutine(webServiceGetUserProfile.DoGet());
         }
     }
 

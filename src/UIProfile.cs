@@ -165,10 +165,10 @@ public class UIProfile : MonoBehaviour
 
 	public void SetBadges()
 	{
-		UserAchievements Achievements = AchievementManager.GetInstance().GetUserAchievements(GlobalContext.mUserId);
+		UserAchievements achievements = AchievementManager.GetInstance().GetUserAchievements(GlobalContext.mUserId);
 		for(int i=0; i<_StarsData.Length; i++)
 		{
-			UserBadgeData badge = AchievementManager.GetInstance().GetUserBadgeData(Achievements, _StarsData[i]._StarsTitle);
+			UserBadgeData badge = AchievementManager.GetInstance().GetUserBadgeData(achievements, _StarsData[i]._StarsTitle);
 			// The "Battle Master" category uses the guru sprites. A badge of 1 is gold, 2 is
 			// silver, 3 is bronze. Any other value leaves the default look.
 			if(badge.mCategory.ToLower() != "Battle Master".ToLower())
@@ -225,21 +225,21 @@ public class UIProfile : MonoBehaviour
 	void SetBattleMasterSpecialCategory()
 	{
 		UserProfile profile = ProfileManager.GetInstance().GetProfile(true);
-		int _TotalWonBattleMasterCat =0;
-		int _TotalLostBattleMasterCat =0;
-		int _TotalPlayBattleMasterCat = 0;		
+		int totalWon =0;
+		int totalLost =0;
+		int totalPlayed = 0;		
 		
 		for(int i = 0; i < profile.mCategoryInfo.mCategoryData.Length; i++)
 		{
-			_TotalLostBattleMasterCat +=profile.mCategoryInfo.mCategoryData[i].mTotalGamesLost;
-			_TotalWonBattleMasterCat +=profile.mCategoryInfo.mCategoryData[i].mTotalGamesWon;
+			totalLost +=profile.mCategoryInfo.mCategoryData[i].mTotalGamesLost;
+			totalWon +=profile.mCategoryInfo.mCategoryData[i].mTotalGamesWon;
 		}
 		
-		_TotalPlayBattleMasterCat = _TotalLostBattleMasterCat+_TotalWonBattleMasterCat;
+		totalPlayed = totalLost+totalWon;
 
 		_BattleMasterCategory.SetGameType("BATTLE MASTER");
-		_BattleMasterCategory.SetGamesWon(_TotalWonBattleMasterCat);
-		_BattleMasterCategory.SetGamesLost(_TotalLostBattleMasterCat);
-		_BattleMasterCategory.SetGamesPlayed(_TotalPlayBattleMasterCat);
+		_BattleMasterCategory.SetGamesWon(totalWon);
+		_BattleMasterCategory.SetGamesLost(totalLost);
+		_BattleMasterCategory.SetGamesPlayed(totalPlayed);
 	}
 }
