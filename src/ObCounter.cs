@@ -10,16 +10,16 @@ public class ObCounter : MonoBehaviour
     public AudioClip _ScoreCounter;
 
     int mUpdateCount;
-    int _MaxIncrement = 19;
+    int mMaxIncrement = 19;
 
     /// <summary>
     /// One step per 19 points, rounded up: 38 gives 2 steps, 40 gives 3.
     /// </summary>
     public void StartCounter()
     {
-        mUpdateCount = _AddScore / _MaxIncrement;
+        mUpdateCount = _AddScore / mMaxIncrement;
 
-        if (_AddScore % _MaxIncrement > 0)
+        if (_AddScore % mMaxIncrement > 0)
         {
             ++mUpdateCount;
         }
@@ -36,7 +36,7 @@ public class ObCounter : MonoBehaviour
                 // A tick sound plays on every step.
                 AudioManager.pAudioManager.AddSound(_ScoreCounter);
                 // The last step adds only what is left, so the count never passes the total.
-                int step = Mathf.Min(_MaxIncrement, _AddScore);
+                int step = Mathf.Min(mMaxIncrement, _AddScore);
                 _MinScore += step;
                 _AddScore -= step;
                 --mUpdateCount;

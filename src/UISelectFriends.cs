@@ -21,7 +21,7 @@ public class UISelectFriends : MonoBehaviour
 	public float _OnlineFriendsPollTimer = 20f;
 	private List<string> friendIDsFromFB =new List<string>();
 	private List<string> friendNamesFromFB = new List<string>();
-	private List<GameObject> _FriendsList = new List<GameObject>();
+	private List<GameObject> mFriendsList = new List<GameObject>();
 	private float mOnlinePollTime;
 	private bool IsKeyBoardVisible = false;
 
@@ -165,7 +165,7 @@ public class UISelectFriends : MonoBehaviour
 			playWithFriends.pFBID = fbIDList[i];
 			playWithFriends.pFBName = fbNameList[i];
 			playWithFriends.InitializeFriendProfile();
-			_FriendsList.Add(friendGo);
+			mFriendsList.Add(friendGo);
 		}
 
 		AppWarpHandler.Instance.GetConnectedFriends(fbIDList, fbNameList);
@@ -175,18 +175,18 @@ public class UISelectFriends : MonoBehaviour
 	{
 		// Every entry is marked offline first, so anyone absent from the latest list turns
 		// offline.
-		for(int i = 0; i < _FriendsList.Count; i++)
+		for(int i = 0; i < mFriendsList.Count; i++)
 		{
-			_FriendsList[i].GetComponent<UIPlayWithFriends>().SetAvailableOffline();
+			mFriendsList[i].GetComponent<UIPlayWithFriends>().SetAvailableOffline();
 		}
 
 		for(int j = 0; j < fbIDList.Count; j++)
 		{
-			for(int i = 0; i < _FriendsList.Count; i++)
+			for(int i = 0; i < mFriendsList.Count; i++)
 			{
-				if(_FriendsList[i].GetComponent<UIPlayWithFriends>().pFBID == fbIDList[j])
+				if(mFriendsList[i].GetComponent<UIPlayWithFriends>().pFBID == fbIDList[j])
 				{
-					_FriendsList[i].GetComponent<UIPlayWithFriends>().SetAvailableOnline();
+					mFriendsList[i].GetComponent<UIPlayWithFriends>().SetAvailableOnline();
 				}
 			}
 		}
@@ -206,26 +206,26 @@ public class UISelectFriends : MonoBehaviour
 		string typedString = searchField.text;
 		int foundCnt = 0;
 		
-		for(int i = 0; i < _FriendsList.Count; i++)
+		for(int i = 0; i < mFriendsList.Count; i++)
 		{
 			// The match is a case-insensitive prefix test. Text longer than a name is compared
 			// against the whole name, so "Annabel" will not match "Ann". Empty text shows
 			// everyone.
 			int len = typedString.Length;
-			if(len > _FriendsList[i].GetComponent<UIPlayWithFriends>().pFBName.Length)
+			if(len > mFriendsList[i].GetComponent<UIPlayWithFriends>().pFBName.Length)
 			{
-				len = _FriendsList[i].GetComponent<UIPlayWithFriends>().pFBName.Length;
+				len = mFriendsList[i].GetComponent<UIPlayWithFriends>().pFBName.Length;
 			}
 
-			if(_FriendsList[i].GetComponent<UIPlayWithFriends>().pFBName.Substring(0, len).ToLower()
+			if(mFriendsList[i].GetComponent<UIPlayWithFriends>().pFBName.Substring(0, len).ToLower()
 			   == typedString.ToLower())
 			{
 				foundCnt += 1;
-				_FriendsList[i].SetActive(true);
+				mFriendsList[i].SetActive(true);
 			}
 			else
 			{
-				_FriendsList[i].SetActive(false);
+				mFriendsList[i].SetActive(false);
 			}
 		}
   
