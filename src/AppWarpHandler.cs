@@ -86,7 +86,7 @@ public class AppWarpHandler : MonoBehaviour {
 	private ValnorexPlayer mLocalPlayer;
 
 	/// <summary>
-	/// The mk valnorex multiplayer class hash map.
+	/// The valnorex multiplayer class hash map.
 	/// This hashmap stores the class type and its associated object
 	/// This is used so that appwarp can be used to send messages via appwarp.
 	/// Various classes can register themselves to appwarp by using this hashmap

@@ -47,7 +47,7 @@ public class PlayWithFriendsHandler : MonoBehaviour, IValnorexMultiplayer
 		Initialize();
 	}
 	
-	//FBF	a) For Invitation
+	//For Invitation
 	//1)Invite sent
 	//2)Invite received
 	//3)Start Game or inform reject message
@@ -61,7 +61,7 @@ public class PlayWithFriendsHandler : MonoBehaviour, IValnorexMultiplayer
 		currentStatus = GameStatus.eNone;	
 		IsCreateRoom = false;
 	}
-	//FBF	c)SEND MESSAGE FUNCTIONS
+	//SEND MESSAGE FUNCTIONS
 	//1)Invite  2) accept, 3) Reject
 	public void SendMessage(string data, string key, MsgType msgType, Type type)
 	{
